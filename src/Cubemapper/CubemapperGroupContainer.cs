@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+
+namespace Cubemapper {
+public class CubemapperGroupContainer : MonoBehaviour {
+}
+}
