@@ -62,6 +62,8 @@ public class GameManager : SingletonBehaviour<GameManager>
 	public float sfxVolume = 1f;
 	AudioSource winSound;
 	AudioSource lostSound;
+	AudioSource bgmSound;
+	public AudioClip bgmClip;
 	public AudioClip winClip;
 	public AudioClip lostClip;
 
@@ -132,6 +134,14 @@ public class GameManager : SingletonBehaviour<GameManager>
 		{
 			bgmOn = value;
 			PlayerPrefsX.SetBool(KEY_BGM, value);
+			if (value)
+			{
+				bgmSound.Play();
+			}
+			else
+			{
+				bgmSound.Stop();
+			}
 		}
 	}
 
@@ -224,6 +234,16 @@ public class GameManager : SingletonBehaviour<GameManager>
 			lostSound.loop = false;
 			lostSound.playOnAwake = false;
 			lostSound.clip = lostClip;
+
+			bgmSound = gameObject.AddComponent<AudioSource>();
+			bgmSound.volume = bgmVolume;
+			bgmSound.loop = true;
+			bgmSound.playOnAwake = false;
+			bgmSound.clip = bgmClip;
+			if (bgmOn)
+			{
+				bgmSound.Play();
+			}
 		}
 		else
 		{
@@ -283,6 +303,11 @@ public class GameManager : SingletonBehaviour<GameManager>
 						break;
 				}
 				PlayerPrefs.SetInt(key, crashProtectionFromMode);
+				// Bought unlimited protection applies in every mode; the mode's saved count is kept.
+				if (unlimitedCrashProtectionPurchased)
+				{
+					crashProtectionFromMode = -1;
+				}
 			}
 		}
 	}

@@ -1291,9 +1291,8 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
 			buttonSound.Play();
 		}
-		// The handler is added on every click, so several clicks before a purchase finishes add
-		// UseContinue more than once.
-		PaymentManager.OnAfterPurchased += UseContinue;
+		// Set, not added, so it runs once; PaymentManager drops it if the offer is declined or fails.
+		PaymentManager.OnAfterPurchased = UseContinue;
 
 		switch (id) {
 			case 0 :

@@ -246,9 +246,9 @@ public class PaymentManager
             {
                 AndroidInAppPurchaseManager.Instance.Purchase(productId);
             }
-            else if (!SingletonBehaviour<GameManager>.Instance.gamePause && !SingletonBehaviour<GameManager>.Instance.gameEnd)
+            else
             {
-                UnityEngine.Time.timeScale = 1;
+                EndOffer();
             }
         };
     }
@@ -265,14 +265,25 @@ public class PaymentManager
             {
                 AndroidInAppPurchaseManager.Instance.Consume(productId);
             }
-            else if (!SingletonBehaviour<GameManager>.Instance.gamePause && !SingletonBehaviour<GameManager>.Instance.gameEnd)
+            else
             {
-                UnityEngine.Time.timeScale = 1;
+                EndOffer();
             }
         };
     }
 
     // PRIVATE
+
+    // Ends an offer when it is declined or the store answers it: time goes on again, and the
+    // after-purchase handler of a declined or failed offer is dropped (a paid one has run it).
+    private static void EndOffer()
+    {
+        OnAfterPurchased = null;
+        if (!SingletonBehaviour<GameManager>.Instance.gamePause && !SingletonBehaviour<GameManager>.Instance.gameEnd)
+        {
+            UnityEngine.Time.timeScale = 1;
+        }
+    }
 
     private static void OnProductPurchased(BillingResult result)
     {
@@ -284,6 +295,7 @@ public class PaymentManager
         {
             AndroidMessage.Create("Product Purchase Failed", result.response.ToString() + " " + result.message);
         }
+        EndOffer();
 
         UnityEngine.Debug.Log("Purchased Responce: " + result.response.ToString() + " " + result.message);
     }
@@ -298,6 +310,7 @@ public class PaymentManager
         {
             AndroidMessage.Create("Product Cousume Failed", result.response.ToString() + " " + result.message);
         }
+        EndOffer();
 
         UnityEngine.Debug.Log("Cousume Responce: " + result.response.ToString() + " " + result.message);
     }

@@ -1,0 +1,117 @@
+// Stand-in for the Unity engine: the UI widgets, events and the event trigger.
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	public class UnityEvent
+	{
+		readonly List<UnityAction> listeners = new List<UnityAction>();
+		public void AddListener(UnityAction call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+	}
+
+	public class UnityEvent<T0>
+	{
+		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
+	}
+}
+
+namespace UnityEngine.EventSystems
+{
+	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag }
+
+	public class BaseEventData
+	{
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public Vector2 position;
+	}
+
+	/// <summary>
+	/// The host delivers pointer events to it (Host.Pointer), which call the matching entries.
+	/// </summary>
+	public class EventTrigger : MonoBehaviour
+	{
+		public List<Entry> triggers = new List<Entry>();
+
+		public class TriggerEvent : UnityEvent<BaseEventData>
+		{
+		}
+
+		public class Entry
+		{
+			public EventTriggerType eventID;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public class Text : MonoBehaviour
+	{
+		public string text = "";
+	}
+
+	public class Image : MonoBehaviour
+	{
+		public RectTransform rectTransform { get { return transform as RectTransform; } }
+	}
+
+	public class Button : MonoBehaviour
+	{
+		public bool interactable = true;
+	}
+
+	public class Toggle : MonoBehaviour
+	{
+		public class ToggleEvent : UnityEvent<bool>
+		{
+		}
+
+		public ToggleEvent onValueChanged = new ToggleEvent();
+		[SerializeField] bool m_IsOn;
+
+		/// <summary>
+		/// Setting a new value calls onValueChanged.
+		/// </summary>
+		public bool isOn
+		{
+			get { return m_IsOn; }
+			set
+			{
+				if (value == m_IsOn) return;
+				m_IsOn = value;
+				onValueChanged.Invoke(value);
+			}
+		}
+	}
+}
+
+namespace UnityEngine
+{
+	public class CanvasGroup : Behaviour
+	{
+		public float alpha = 1f;
+		public bool interactable = true;
+	}
+
+	public static class RectTransformUtility
+	{
+		/// <summary>
+		/// With no camera, world is screen.
+		/// </summary>
+		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return worldPoint; }
+	}
+}
