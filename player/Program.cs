@@ -17,17 +17,7 @@ static class Program
 	static void Main(string[] args)
 	{
 		string prefs = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("PARKING_PREFS");
-		Host.Scenes.Add(Scenes.Menu);
-		for (int i = 1; i <= 4; i++) {
-			int level = i;
-			Host.Scenes.Add(() => Scenes.Level(level));
-		}
-		Host.Scenes.Add(Scenes.Loading);
-
-		Application.isPlaying = true;
-		PlayerPrefs.Load(string.IsNullOrEmpty(prefs) ? "player.prefs" : prefs);
-		Host.Open(0);
-		Run(1);
+		Start(string.IsNullOrEmpty(prefs) ? "player.prefs" : prefs);
 
 		string line;
 		while ((line = Console.ReadLine()) != null) {
@@ -46,7 +36,25 @@ static class Program
 		PlayerPrefs.Save();
 	}
 
-	static void Run(float seconds)
+	/// <summary>
+	/// Registers the scenes, loads the preferences, opens the menu and runs a second of frames.
+	/// </summary>
+	internal static void Start(string prefs)
+	{
+		Host.Scenes.Add(Scenes.Menu);
+		for (int i = 1; i <= 4; i++) {
+			int level = i;
+			Host.Scenes.Add(() => Scenes.Level(level));
+		}
+		Host.Scenes.Add(Scenes.Loading);
+
+		Application.isPlaying = true;
+		PlayerPrefs.Load(prefs);
+		Host.Open(0);
+		Run(1);
+	}
+
+	internal static void Run(float seconds)
 	{
 		for (int i = Mathf.RoundToInt(seconds / Frame); i > 0; i--) {
 			Host.Step(Frame);
@@ -58,7 +66,7 @@ static class Program
 		return float.Parse(word, CultureInfo.InvariantCulture);
 	}
 
-	static void Do(string[] w)
+	internal static void Do(string[] w)
 	{
 		GuiManager gui = GuiManager.Instance;
 		switch (w[0]) {

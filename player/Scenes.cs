@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
 
 /// <summary>
 /// What each scene of the build holds, made in code as the editor would have saved it. Art and

@@ -387,7 +387,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 		int endIndex = startIndex - NumberOfLevelsPerLocation;
 		for (int i = endIndex; i < startIndex; i++)
 		{
-			if (!PlayerPrefsX.GetBool(KEY_LEVEL_UNLOCK + selectedCar + "_" + i))
+			if (!IsLevelUnlock(i))
 			{
 				return false;
 			}

@@ -74,6 +74,11 @@ public class SteeringWheel : MonoBehaviour {
     GameManager.OnShowBuyCrashProtection -= Reset;
   }
 
+  // A release on a hidden panel never arrives, so a hidden control lets go.
+  void OnDisable() {
+    Reset();
+  }
+
   void Update () {
     canvasGroup.interactable = interactable;
 
@@ -203,7 +208,7 @@ public class SteeringWheel : MonoBehaviour {
   }
 
   /// <summary>
-  /// Called on resume and on the crash protection prompts. It centers the wheel at once, with no
+  /// Called on resume, on the crash protection prompts and when hidden. It centers the wheel at once, with no
   /// return animation.
   /// </summary>
   public void Reset () {

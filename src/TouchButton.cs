@@ -57,6 +57,11 @@ public class TouchButton : MonoBehaviour {
     GameManager.OnShowBuyCrashProtection -= Reset;
   }
 
+  // A release on a hidden panel never arrives, so a hidden control lets go.
+  void OnDisable() {
+    Reset();
+  }
+
   void Update () {
     canvasGroup.interactable = interactable;
 
@@ -146,7 +151,7 @@ public class TouchButton : MonoBehaviour {
   }
 
   /// <summary>
-  /// Called on resume and on the crash protection prompts. It drops the value to 0 at once.
+  /// Called on resume, on the crash protection prompts and when hidden. It drops the value to 0 at once.
   /// </summary>
   public void Reset () {
     canvasGroup.alpha = alpha;
