@@ -14,7 +14,6 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static float unscaledTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
 		/// <summary>
 		/// Scaled time stands still at 0.
 		/// </summary>
@@ -24,7 +23,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
 	}
 
@@ -54,7 +52,6 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteAll() { values.Clear(); }
 		public static int GetInt(string key, int defaultValue = 0) { return HasKey(key) ? (int)float.Parse(values[key], CultureInfo.InvariantCulture) : defaultValue; }
 		public static void SetInt(string key, int value) { values[key] = value.ToString(CultureInfo.InvariantCulture); }
 		public static float GetFloat(string key, float defaultValue = 0f) { return HasKey(key) ? float.Parse(values[key], CultureInfo.InvariantCulture) : defaultValue; }
@@ -148,11 +145,7 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public Vector3 angularVelocity;
 		public Vector3 centerOfMass;
-		public float mass = 1f;
-		public bool useGravity = true;
-		public bool isKinematic;
 	}
 
 	public class Collider : Component

@@ -73,7 +73,6 @@ namespace UnityEngine
 		public static void Step(float deltaTime)
 		{
 			frame++;
-			Time.unscaledDeltaTime = deltaTime;
 			Time.unscaledTime += deltaTime;
 			Time.deltaTime = deltaTime * Time.timeScale;
 			Time.time += Time.deltaTime;
@@ -379,7 +378,7 @@ namespace UnityEngine
 		{
 			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
 			{
-				if (!rb.isKinematic) rb.transform.position += rb.velocity * Time.deltaTime;
+				rb.transform.position += rb.velocity * Time.deltaTime;
 			}
 			BoxCollider[] boxes = Object.FindObjectsOfType<BoxCollider>().Where(b => b.enabled).ToArray();
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();

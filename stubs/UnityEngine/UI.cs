@@ -5,29 +5,19 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-
-	public class UnityEvent
-	{
-		readonly List<UnityAction> listeners = new List<UnityAction>();
-		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
-	}
 
 	public class UnityEvent<T0>
 	{
 		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
 	}
 }
 
 namespace UnityEngine.EventSystems
 {
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag }
+	public enum EventTriggerType { PointerDown, PointerUp, Drag }
 
 	public class BaseEventData
 	{
