@@ -78,7 +78,7 @@ namespace UnityEngine
 			Time.time += Time.deltaTime;
 			foreach (MonoBehaviour b in Live().Where(x => !x.started).ToList())
 			{
-				if (Receives(b) && !b.started)
+				if (Receives(b))
 				{
 					b.started = true;
 					Call(b, "Start");
@@ -229,31 +229,34 @@ namespace UnityEngine
 		internal static void Destroy(Object obj)
 		{
 			if (obj == null) return;
-			GameObject go = obj as GameObject;
-			if (go == null)
+			Component component = obj as Component;
+			if (component != null)
 			{
-				Component c = (Component)obj;
-				if (c is MonoBehaviour) EndBehaviour((MonoBehaviour)c);
-				c.destroyed = true;
-				c.gameObject.components.Remove(c);
+				End(component);
+				component.gameObject.components.Remove(component);
 				return;
 			}
+			GameObject go = (GameObject)obj;
 			foreach (Transform child in go.transform) Destroy(child.gameObject);
-			foreach (Component c in go.components.ToList())
-			{
-				if (c is MonoBehaviour) EndBehaviour((MonoBehaviour)c);
-				c.destroyed = true;
-			}
+			foreach (Component c in go.components.ToList()) End(c);
 			go.destroyed = true;
 			if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
 			objects.Remove(go);
 		}
 
-		static void EndBehaviour(MonoBehaviour b)
+		/// <summary>
+		/// OnDisable and OnDestroy to a behaviour, its timers dropped; then the component is destroyed.
+		/// </summary>
+		static void End(Component c)
 		{
-			DisableBehaviour(b);
-			if (b.awoken) Call(b, "OnDestroy");
-			invokes.RemoveAll(i => i.owner == b);
+			MonoBehaviour b = c as MonoBehaviour;
+			if (b != null)
+			{
+				DisableBehaviour(b);
+				if (b.awoken) Call(b, "OnDestroy");
+				invokes.RemoveAll(i => i.owner == b);
+			}
+			c.destroyed = true;
 		}
 
 		/// <summary>
