@@ -18,6 +18,7 @@ static class Program
 	{
 		string prefs = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("PARKING_PREFS");
 		Start(string.IsNullOrEmpty(prefs) ? "player.prefs" : prefs);
+		Run(1);
 
 		string line;
 		while ((line = Console.ReadLine()) != null) {
@@ -37,7 +38,7 @@ static class Program
 	}
 
 	/// <summary>
-	/// Registers the scenes, loads the preferences, opens the menu and runs a second of frames.
+	/// Registers the scenes, loads the preferences and opens the menu; its first frame starts the store.
 	/// </summary>
 	internal static void Start(string prefs)
 	{
@@ -51,7 +52,6 @@ static class Program
 		Application.isPlaying = true;
 		PlayerPrefs.Load(prefs);
 		Host.Open(0);
-		Run(1);
 	}
 
 	internal static void Run(float seconds)
@@ -112,8 +112,8 @@ static class Program
 	}
 
 	/// <summary>
-	/// A tap on a button: the GuiManager method that it calls, then a few frames for the panels to
-	/// open.
+	/// A tap on a button, when one that stands for the command is on the screen and takes taps: the
+	/// GuiManager method that it calls, then a few frames for the panels to open.
 	/// </summary>
 	static void Tap(GuiManager gui, string[] w)
 	{
@@ -121,6 +121,11 @@ static class Program
 			m.Name == w[0] && m.DeclaringType == typeof(GuiManager) && m.GetParameters().Length == w.Length - 1);
 		if (method == null) {
 			Console.WriteLine("Unknown command: " + w[0]);
+			return;
+		}
+		string command = string.Join(" ", w);
+		if (!Scenes.Buttons.Any(b => b.Key == command && b.Value.activeInHierarchy && b.Value.GetComponent<Button>().interactable)) {
+			Console.WriteLine("Not on the screen: " + command);
 			return;
 		}
 		object[] args = method.GetParameters().Select((p, i) =>
@@ -131,7 +136,7 @@ static class Program
 
 	/// <summary>
 	/// A tap on a toggle of the open options or pause panel: BGM and SFX flip; Button, Wheel and
-	/// Tilt are one group, where the tapped one turns on and the others off.
+	/// Tilt are one group, where the tapped one is ticked.
 	/// </summary>
 	static void TapToggle(GuiManager gui, string name)
 	{
@@ -141,17 +146,8 @@ static class Program
 			return;
 		}
 		bool sound = name == "BGM" || name == "SFX";
-		Transform group = panel.transform.Find("Image - Window/Image - " + (sound ? "Sounds" : "Controls"));
-		Toggle toggle = group.Find("Toggle - " + name).GetComponent<Toggle>();
-		if (sound) {
-			toggle.isOn = !toggle.isOn;
-		}
-		else {
-			foreach (Transform other in group) {
-				other.GetComponent<Toggle>().isOn = false;
-			}
-			toggle.isOn = true;
-		}
+		Toggle toggle = panel.transform.Find("Image - Window/Image - " + (sound ? "Sounds" : "Controls") + "/Toggle - " + name).GetComponent<Toggle>();
+		toggle.isOn = toggle.group != null || !toggle.isOn;
 		Run(Frame);
 	}
 

@@ -12,6 +12,12 @@ static class Scenes
 {
 	const int CarLayer = 8;
 
+	/// <summary>
+	/// The buttons that typed commands tap, each with its command: the GuiManager method that it
+	/// calls, and the number that it passes.
+	/// </summary>
+	internal static readonly List<KeyValuePair<string, GameObject>> Buttons = new List<KeyValuePair<string, GameObject>>();
+
 	static GameObject Make(string name, Transform parent, params Type[] components)
 	{
 		GameObject go = new GameObject(name, components);
@@ -27,6 +33,13 @@ static class Scenes
 		List<Type> types = new List<Type>(components);
 		types.Insert(0, typeof(RectTransform));
 		return Make(name, parent, types.ToArray());
+	}
+
+	static GameObject Command(string name, Transform parent, string command)
+	{
+		GameObject button = UI(name, parent, typeof(Button));
+		Buttons.Add(new KeyValuePair<string, GameObject>(command, button));
+		return button;
 	}
 
 	static Text Label(string name, Transform parent, string text = "")
@@ -103,9 +116,21 @@ static class Scenes
 		gui.panelCredits = Panel("Panel - Credits", c);
 		gui.panelTutorial = Panel("Panel - Tutorial", c, "Drive through the checkpoints and park. Tap to go on.");
 		gui.restorePuchasesButtons = new GameObject[] {
-			UI("Button - Restore Purchases", gui.panelMenu.transform, typeof(Button)),
-			UI("Button - Restore Purchases", gui.panelShop.transform, typeof(Button))
+			Command("Button - Restore Purchases", gui.panelMenu.transform, "OnRestorePurchasesButtonClick"),
+			Command("Button - Restore Purchases", gui.panelShop.transform, "OnRestorePurchasesButtonClick")
 		};
+		Command("Button - Play", gui.panelMenu.transform, "EnterChooseCar");
+		Command("Button - Options", gui.panelMenu.transform, "EnterOptions");
+		Command("Button - Shop", gui.panelMenu.transform, "EnterShop");
+		Command("Button - Credits", gui.panelMenu.transform, "EnterCredits");
+		foreach (GameObject panel in new[] { gui.panelChooseCar, gui.panelChooseMode, gui.panelChooseLevel, gui.panelShop, gui.panelOptions, gui.panelCredits }) {
+			Command("Button - Back", panel.transform, "OnBackButtonClick");
+		}
+		for (int i = 0; i <= 5; i++) {
+			Command("Button - Product " + i, gui.panelShop.transform, "OnShopButtonClick " + i);
+		}
+		Command("Button - Resume", gui.panelPause.transform, "OnResumeButtonClick");
+		Command("Button - Tap", gui.panelTutorial.transform, "OnTutorialTap");
 		Toggles(gui.panelOptions.transform);
 		Toggles(gui.panelPause.transform);
 
@@ -114,19 +139,19 @@ static class Scenes
 		gui.carNumberText = Label("Text - Number", p);
 		gui.carNameText = Label("Text - Name", p);
 		gui.carStarText = Label("Text - Stars", p);
-		gui.chooseCarButtonText = Label("Text - Choose", UI("Button - Choose", p, typeof(Button)).transform);
+		gui.chooseCarButtonText = Label("Text - Choose", Command("Button - Choose", p, "OnChooseCarButtonClick").transform);
 		gui.carSpeedImage = (RectTransform)UI("Image - Speed", p, typeof(Image)).transform;
 		gui.carTurningImage = (RectTransform)UI("Image - Turning", p, typeof(Image)).transform;
 		gui.carDifficultyimage = (RectTransform)UI("Image - Difficulty", p, typeof(Image)).transform;
 		gui.carLock = UI("Image - Lock", p, typeof(Image));
-		gui.nextCarButton = UI("Button - Next", p, typeof(Button));
-		gui.prevCarButton = UI("Button - Previous", p, typeof(Button));
-		gui.unlockAllCarsButton = UI("Button - Unlock All Cars", p, typeof(Button));
+		gui.nextCarButton = Command("Button - Next", p, "OnNextCarButtonClick");
+		gui.prevCarButton = Command("Button - Previous", p, "OnPreviousCarButtonClick");
+		gui.unlockAllCarsButton = Command("Button - Unlock All Cars", p, "OnUnlockAllCarsButtonClick");
 
 		p = gui.panelChooseMode.transform;
 		// Mode 0 is always open; buttons 1 to 3 are the other modes and 4 buys them all.
 		for (int i = 0; i <= 4; i++) {
-			GameObject button = UI("Button - Mode " + i, p, typeof(Button));
+			GameObject button = Command("Button - Mode " + i, p, "OnModeButtonClick " + i);
 			if (i > 0) {
 				UI("ModeLock", button.transform, typeof(Image), typeof(ModeLock)).GetComponent<ModeLock>().mode = i;
 			}
@@ -139,7 +164,7 @@ static class Scenes
 		for (int l = 0; l < gui.levels.Length; l++) {
 			gui.levels[l] = UI("Levels", UI("Location " + (l + 1), p).transform).transform;
 			for (int b = 0; b < 2; b++) {
-				Transform button = UI("Level " + (l * 2 + b + 1), gui.levels[l], typeof(Button)).transform;
+				Transform button = Command("Level " + (l * 2 + b + 1), gui.levels[l], "OnLevelButtonClick " + (l * 2 + b + 1)).transform;
 				UI("Image - Lock", button, typeof(Image));
 				Transform stars = UI("Stars", button).transform;
 				for (int s = 0; s < 3; s++) {
@@ -147,9 +172,9 @@ static class Scenes
 				}
 			}
 		}
-		gui.nextLocationButton = UI("Button - Next Location", p, typeof(Button));
-		gui.prevLocationButton = UI("Button - Previous Location", p, typeof(Button));
-		gui.unlockAllLevelButton = UI("Button - Unlock All Levels", p, typeof(Button)).GetComponent<Button>();
+		gui.nextLocationButton = Command("Button - Next Location", p, "OnNextLocationButtonClick");
+		gui.prevLocationButton = Command("Button - Previous Location", p, "OnPreviousLocationButtonClick");
+		gui.unlockAllLevelButton = Command("Button - Unlock All Levels", p, "OnUnlockAllLevelsButtonClick").GetComponent<Button>();
 
 		p = gui.panelGame.transform;
 		gui.missionText = Label("Text - Mission", p);
@@ -170,9 +195,14 @@ static class Scenes
 		gui.steeringWheel.steeringWheelImage.rectTransform.sizeDelta = new Vector2(200, 200);
 		gui.tiltInput = UI("Tilt Input", p, typeof(TiltInput)).GetComponent<TiltInput>();
 		gui.mirrors = new GameObject[] {
-			UI("Button - Mirror Back", p, typeof(Button)),
-			UI("Button - Mirror Ahead", p, typeof(Button))
+			Command("Button - Mirror Back", p, "OnCameraRotationChange 180"),
+			Command("Button - Mirror Ahead", p, "OnCameraRotationChange 0")
 		};
+		for (int i = 0; i < 3; i++) {
+			Command("Button - Camera " + i, p, "OnCameraTypeChange " + i);
+		}
+		Command("Button - Pause", p, "OnPauseButtonClick");
+		Command("Button - Fly", p, "OnFlyToggleButtonClick");
 		// Shown over every panel, so it sits on the canvas itself.
 		gui.missionResult = Label("Text - Mission Result", c).gameObject;
 		gui.missionResult.SetActive(false);
@@ -188,12 +218,21 @@ static class Scenes
 		for (int i = 0; i < 3; i++) {
 			gui.starImages[i] = UI("Image - Star " + (i + 1), p, typeof(Image));
 		}
+		Command("Button - Home", p, "OnHomeButtonClick");
+		Command("Button - Levels", p, "OnLevelButtonClick");
+		Command("Button - Restart", p, "OnRestartButtonClick");
+		Command("Button - Continue", p, "OnContinueButtonClick");
 
 		gui.useCounterText = Label("Text - Counter", gui.panelUseCrashProtection.transform);
 		gui.yourProtectionText = Label("Text - Your Protections", gui.panelUseCrashProtection.transform);
 		gui.buyCounterText = Label("Text - Counter", gui.panelBuyCrashProtection.transform);
 		gui.packCrashProtections1Text = Label("Text - Pack 1", gui.panelBuyCrashProtection.transform);
 		gui.packCrashProtections2Text = Label("Text - Pack 2", gui.panelBuyCrashProtection.transform);
+		Command("Button - Use It", gui.panelUseCrashProtection.transform, "OnUseItButtonClick");
+		Command("Button - Not Now", gui.panelUseCrashProtection.transform, "OnNotNowButtonClick");
+		Command("Button - Pack 1", gui.panelBuyCrashProtection.transform, "OnBuyPackCrashProtectionsButtonClick 0");
+		Command("Button - Pack 2", gui.panelBuyCrashProtection.transform, "OnBuyPackCrashProtectionsButtonClick 1");
+		Command("Button - Not Now", gui.panelBuyCrashProtection.transform, "OnNotNowButtonClick");
 
 		string[] credits = { "Game design and code", "Art and sound", "Thanks for playing!" };
 		gui.creditTexts = new GameObject[credits.Length];
@@ -209,14 +248,14 @@ static class Scenes
 	{
 		Transform window = UI("Image - Window", panel).transform;
 		Transform sounds = UI("Image - Sounds", window).transform;
-		Transform controls = UI("Image - Controls", window).transform;
+		ToggleGroup controls = UI("Image - Controls", window, typeof(ToggleGroup)).GetComponent<ToggleGroup>();
 		// The sounds are saved ticked, as the game's defaults are; the control type is ticked when
-		// the panel opens.
+		// the panel opens, and its three toggles are one group.
 		UI("Toggle - BGM", sounds, typeof(Toggle)).GetComponent<Toggle>().isOn = true;
 		UI("Toggle - SFX", sounds, typeof(Toggle)).GetComponent<Toggle>().isOn = true;
-		UI("Toggle - Button", controls, typeof(Toggle));
-		UI("Toggle - Wheel", controls, typeof(Toggle));
-		UI("Toggle - Tilt", controls, typeof(Toggle));
+		foreach (string type in new[] { "Button", "Wheel", "Tilt" }) {
+			UI("Toggle - " + type, controls.transform, typeof(Toggle)).GetComponent<Toggle>().group = controls;
+		}
 	}
 
 	static TouchButton Touch(string name, Transform parent, float returnValue)

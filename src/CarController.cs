@@ -16,14 +16,19 @@ public class CarController : SingletonBehaviour<CarController> {
   const float turnPerMetre = 10;
   const float climbSpeed = 3;
   const float stoppedSpeed = 0.3f;
+  // Metres above the starting height that still count as flying.
+  const float landedHeight = 0.01f;
 
   public float flyingHeight = 5;
+  // Set from the fly toggle until the car is back down at its starting height.
   public bool flying;
   public float accelValue;
 
   // Along the car's forward direction; below zero it drives backward.
   float speed;
   float startHeight;
+  // The height that the fly toggle asks for: the flying height, or back to the start.
+  bool flyUp;
   bool crashed;
 
   Rigidbody rb { get { return VehicleManager.Instance.rb; } }
@@ -84,9 +89,10 @@ public class CarController : SingletonBehaviour<CarController> {
     // Time stands still (deltaTime 0) in the tutorial, and then the car does not climb.
     float climb = 0;
     if( Time.deltaTime > 0 ) {
-      float targetHeight = flying ? startHeight + flyingHeight : startHeight;
+      float targetHeight = flyUp ? startHeight + flyingHeight : startHeight;
       climb = Mathf.Clamp( ( targetHeight - transform.position.y ) / Time.deltaTime, -climbSpeed, climbSpeed );
     }
+    flying = flyUp || transform.position.y > startHeight + landedHeight;
 
     rb.velocity = transform.forward * speed + Vector3.up * climb;
   }
@@ -144,6 +150,6 @@ public class CarController : SingletonBehaviour<CarController> {
   }
 
   public void ToggleFlyMode() {
-    flying = !flying;
+    flyUp = !flyUp;
   }
 }

@@ -1130,8 +1130,10 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 		for (int i = 0; i < stars; i++) {
 			starImages[i].SetActive(true);
 
-			starSound.clip = starClips[i];
-			starSound.Play();
+			if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+				starSound.clip = starClips[i];
+				starSound.Play();
+			}
 			
 			// The wait uses unscaled time so the stars still appear if the game is paused when the
 			// summary opens.

@@ -129,7 +129,9 @@ public class GameTests
 	{
 		Assert.True(manager.IsCarUnlock(3), "car 3, owned, was restored when the store loaded");
 
-		string unpaid = game.Type("OnHomeButtonClick;wait 4;EnterChooseMode;OnModeButtonClick 2;yes");
+		game.Home();
+		game.Modes(0);
+		string unpaid = game.Type("OnModeButtonClick 2;yes");
 		Assert.Contains("Message: Product Purchase Failed - NOT_PAID", unpaid);
 		Assert.Equal((false, 1f), (manager.IsModeUnlock(2), Time.timeScale));
 		Assert.Contains(Object.FindObjectsOfType<ModeLock>(), modeLock => modeLock.mode == 2);
@@ -151,10 +153,10 @@ public class GameTests
 	public void NoAdsOnceTheAdsRemoverIsBought()
 	{
 		manager.AdsRemover = false;
-		Assert.Contains("Ad: MainMenu", game.Type("OnHomeButtonClick;wait 4;EnterChooseCar"));
+		Assert.Contains("Ad: MainMenu", game.Home() + game.Type("EnterChooseCar"));
 		store.AnswerPaid(true);
 		try {
-			game.Type("OnShopButtonClick 5;yes");
+			game.Type("OnBackButtonClick;EnterShop;OnShopButtonClick 5;yes;OnBackButtonClick");
 			string played = game.Type("EnterChooseCar") + game.Play(0, 0, 1, Player.Drive + "OnRestartButtonClick;wait 4;OnTutorialTap;" + Crash + "OnNotNowButtonClick;wait 4");
 			Assert.Contains("Sound: win", played);
 			Assert.Contains("Sound: lost", played);
@@ -195,9 +197,10 @@ public class GameTests
 		game.Play(0, 3, 1, Crash + "OnUseItButtonClick;" + Crash);
 		Assert.Equal("Your Crash Protections: Unlimited", gui.yourProtectionText.text);
 
+		game.Home();
 		store.AnswerPaid(true);
 		try {
-			game.Type("OnShopButtonClick 4;yes");
+			game.Type("EnterShop;OnShopButtonClick 4;yes");
 			game.Play(0, 0, 1, Crash + "OnUseItButtonClick;" + Crash);
 			Assert.True(gui.panelUseCrashProtection.activeSelf);
 			Assert.Equal("Your Crash Protections: Unlimited", gui.yourProtectionText.text);

@@ -167,24 +167,29 @@ public class JobTests
 	public void Job10_OptionsAreSavedAndShownAgain()
 	{
 		string prefs = NewPrefs();
-		string first = Run("EnterOptions;show;toggle BGM;toggle SFX;toggle Tilt;show;EnterChooseCar", prefs);
+		string first = Run("EnterOptions;show;toggle BGM;toggle SFX;toggle Tilt;show;OnBackButtonClick;EnterChooseCar", prefs);
 		string[] screens = Screens(first);
 		Assert.Contains("Toggle - BGM: on\n  Toggle - SFX: on\n  Toggle - Button: on\n  Toggle - Wheel: off\n  Toggle - Tilt: off", screens[0]);
 		Assert.Contains("Sound stopped: bgm", first.After("toggle BGM"));
 		Assert.Contains("Toggle - BGM: off\n  Toggle - SFX: off\n  Toggle - Button: off\n  Toggle - Wheel: off\n  Toggle - Tilt: on", screens[1]);
 		Assert.DoesNotContain("Sound: button", first.After("> EnterChooseCar"));
 
-		string second = Run("EnterOptions;show;toggle BGM", prefs);
+		// Sound effects stay off through a won level, and the pause panel ticks the one control type.
+		string second = Run("EnterOptions;show;toggle BGM;OnBackButtonClick;" + Level1 + "OnPauseButtonClick;show;OnResumeButtonClick;" + Drive + "show", prefs);
+		screens = Screens(second);
 		Assert.DoesNotContain("Sound: bgm", second.Split("> toggle BGM")[0]);
-		Assert.Contains("Toggle - BGM: off\n  Toggle - SFX: off\n  Toggle - Button: off\n  Toggle - Wheel: off\n  Toggle - Tilt: on", Screens(second)[0]);
+		Assert.Contains("Toggle - BGM: off\n  Toggle - SFX: off\n  Toggle - Button: off\n  Toggle - Wheel: off\n  Toggle - Tilt: on", screens[0]);
 		Assert.Contains("Sound: bgm (loop)", second.After("toggle BGM"));
+		Assert.Contains("Toggle - BGM: on\n  Toggle - SFX: off\n  Toggle - Button: off\n  Toggle - Wheel: off\n  Toggle - Tilt: on", screens[1]);
+		Assert.Contains("Stars: 3", screens[2]);
+		Assert.DoesNotContain("Sound: star", second);
 	}
 
 	[Fact]
 	public void Job11_CrashOffersToGoOnFromTheLastCheckpoint()
 	{
 		string output = Run(Level1 + "press accel;wait 3;release accel;press brake;wait 12;show;OnUseItButtonClick;show;" +
-			"press brake;wait 12;show;wait 3;show");
+			"press brake;wait 12;show;OnUseItButtonClick;wait 3;show");
 		string[] screens = Screens(output);
 		Assert.StartsWith("Panels: panelUseCrashProtection", screens[0]);
 		Assert.Contains("Text - Your Protections: Your Crash Protections: 1", screens[0]);
@@ -192,6 +197,7 @@ public class JobTests
 		Assert.Equal(15, Place(screens[1], "Car")[2], 0.5);
 		Assert.StartsWith("Panels: panelBuyCrashProtection", screens[2]);
 		Assert.Contains("Text - Pack 1: 5 Crash Protections\n  Text - Pack 2: 50 Crash Protections", screens[2]);
+		Assert.Contains("> OnUseItButtonClick\nNot on the screen: OnUseItButtonClick", output);
 		Assert.Contains("Text - Mission Result: Level failed!", screens[3]);
 		Assert.Contains("Sound: lost", output.Split("> show")[3]);
 	}
@@ -214,16 +220,19 @@ public class JobTests
 	[Fact]
 	public void Job13_FlyModeLiftsTheCarAndDecidesNothingWhileFlying()
 	{
-		// Level 2: the toggle comes as the car rolls to a stop in the parking area.
-		string output = Run(Level1 + Drive + Next + "press accel;wait 6.3;release accel;wait 1.8;OnFlyToggleButtonClick;wait 2;show;" +
-			"OnFlyToggleButtonClick;wait 3;show");
+		// Level 3, park with indicator: the toggle comes as the car rolls to a stop in the parking area.
+		string output = Run(Level1 + Drive + Next + Drive + Next + "press accel;wait 6.3;release accel;wait 1.8;OnFlyToggleButtonClick;wait 2;show;" +
+			"OnFlyToggleButtonClick;wait 1;show;wait 3;show");
 		string[] screens = Screens(output);
-		float[] flying = Place(screens[0], "Car");
+		float[] flying = Place(screens[0], "Car"), landing = Place(screens[1], "Car");
 		Assert.True(flying[1] > 5 && flying[2] > 45 && flying[2] < 55, "over the parking area");
 		Assert.StartsWith("Panels: panelGame", screens[0]);
-		Assert.DoesNotContain("Sound: win", output.After("> OnFlyToggleButtonClick").Split("> show")[0]);
-		Assert.Contains("Sound: win", output.Split("> show")[1]);
-		Assert.Contains("Level completed!", screens[1]);
+		Assert.True(landing[1] > 1, "still coming down");
+		Assert.StartsWith("Panels: panelGame", screens[1]);
+		Assert.DoesNotContain("Sound: win", string.Join("", output.After("> OnFlyToggleButtonClick").Split("> show").Take(2)));
+		Assert.Contains("Sound: win", output.Split("> show")[2]);
+		Assert.Contains("Level completed!", screens[2]);
+		Assert.Equal(0.5, Place(screens[2], "Car")[1], 0.05);
 	}
 
 	[Fact]

@@ -64,6 +64,14 @@ namespace UnityEngine.UI
 		public bool interactable = true;
 	}
 
+	/// <summary>
+	/// Ticking one of its toggles unticks the others.
+	/// </summary>
+	public class ToggleGroup : MonoBehaviour
+	{
+		internal readonly List<Toggle> toggles = new List<Toggle>();
+	}
+
 	public class Toggle : MonoBehaviour
 	{
 		public class ToggleEvent : UnityEvent<bool>
@@ -72,9 +80,16 @@ namespace UnityEngine.UI
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
 		[SerializeField] bool m_IsOn;
+		ToggleGroup m_Group;
+
+		public ToggleGroup group
+		{
+			get { return m_Group; }
+			set { m_Group = value; value.toggles.Add(this); }
+		}
 
 		/// <summary>
-		/// Setting a new value calls onValueChanged.
+		/// Setting a new value calls onValueChanged; ticking one of a group first unticks the others.
 		/// </summary>
 		public bool isOn
 		{
@@ -83,6 +98,9 @@ namespace UnityEngine.UI
 			{
 				if (value == m_IsOn) return;
 				m_IsOn = value;
+				if (value && m_Group != null)
+					foreach (Toggle other in m_Group.toggles)
+						if (other != this) other.isOn = false;
 				onValueChanged.Invoke(value);
 			}
 		}
