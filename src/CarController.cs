@@ -20,8 +20,6 @@ public class CarController : SingletonBehaviour<CarController> {
   const float landedHeight = 0.01f;
 
   public float flyingHeight = 5;
-  // Set from the fly toggle until the car is back down at its starting height.
-  public bool flying;
   public float accelValue;
 
   // Along the car's forward direction; below zero it drives backward.
@@ -32,6 +30,11 @@ public class CarController : SingletonBehaviour<CarController> {
   bool crashed;
 
   Rigidbody rb { get { return VehicleManager.Instance.rb; } }
+
+  // From the fly toggle until the car is back down at its starting height.
+  public bool flying {
+    get { return flyUp || transform.position.y > startHeight + landedHeight; }
+  }
 
   CarData carData {
     get { return GameManager.Instance.carDatas[ GameManager.Instance.SelectedCar ]; }
@@ -92,7 +95,6 @@ public class CarController : SingletonBehaviour<CarController> {
       float targetHeight = flyUp ? startHeight + flyingHeight : startHeight;
       climb = Mathf.Clamp( ( targetHeight - transform.position.y ) / Time.deltaTime, -climbSpeed, climbSpeed );
     }
-    flying = flyUp || transform.position.y > startHeight + landedHeight;
 
     rb.velocity = transform.forward * speed + Vector3.up * climb;
   }
