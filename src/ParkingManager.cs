@@ -58,7 +58,7 @@ public class ParkingManager : SingletonBehaviour<ParkingManager> {
             canPark = false;
         }
         gameEnd = false;
-        parkingAreaCenter = GameObject.FindGameObjectWithTag(parkingAreaTag).transform;
+        parkingAreaCenter = GameObject.FindGameObjectWithTag(parkingAreaTag)?.transform;
         if (parkingAreaCenter){
             if(parkingType == ParkingType.FinishLine){
                 parkingAreaCenter.gameObject.SetActive(true);
@@ -168,10 +168,10 @@ public class ParkingManager : SingletonBehaviour<ParkingManager> {
 		return false;
 	}
 	/// <summary>
-	/// Steps back one checkpoint and disables parking until it is passed again.
+	/// Steps back one checkpoint and disables parking until it is passed again; a finish line stays open.
 	/// </summary>
 	public void BackOneCheckpoint(){
-		if (canPark) {
+		if (checkpointIdx == checkpoints.Count) {
 			checkpointIdx--;
 			checkpoints [checkpointIdx].gameObject.SetActive (true);
 		} else {
@@ -180,7 +180,7 @@ public class ParkingManager : SingletonBehaviour<ParkingManager> {
 			checkpointIdx = Mathf.Clamp(checkpointIdx - 1, 0, checkpoints.Count);
 			checkpoints [checkpointIdx].gameObject.SetActive (true);
 		}
-		canPark = false;
+		canPark = parkingType == ParkingType.FinishLine;
 	}
 	public Transform CurrentCheckpoint(){
 		return checkpoints [checkpointIdx].transform;

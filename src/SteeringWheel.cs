@@ -197,7 +197,7 @@ public class SteeringWheel : MonoBehaviour {
   }
 
   public void ReleaseEvent (BaseEventData eventData) {
-    if( !interactable )
+    if( !interactable && !wheelBeingHeld )
       return;
 
     canvasGroup.alpha = alpha;

@@ -143,7 +143,7 @@ public class TouchButton : MonoBehaviour {
   }
 
   public void ReleaseEvent (BaseEventData eventData) {
-    if( !interactable )
+    if( !interactable && !buttonBeingHeld )
       return;
 
     canvasGroup.alpha = alpha;

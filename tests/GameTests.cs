@@ -262,5 +262,16 @@ public class GameTests
 		Assert.Contains("Sound: lost", missed);
 		Assert.Equal("Level failed, you missed a checkpoint!", gui.missionResult.GetComponent<UnityEngine.UI.Text>().text);
 		Assert.Equal(0, ParkingManager.Instance.checkpointIdx);
+
+		// A finish line stays open when the car goes back a checkpoint: before the first one, and
+		// after a crash past it (unlimited protections in mode 3), going on and flying over the second.
+		manager.UnlockMode(3);
+		game.Play(0, 3, 1);
+		ParkingManager.Instance.BackOneCheckpoint();
+		Assert.Equal((0, true), (ParkingManager.Instance.checkpointIdx, ParkingManager.Instance.canPark));
+		missed = game.Type("press accel;wait 3;release accel;press brake;wait 12;OnUseItButtonClick;release brake;wait 1;" +
+			"OnFlyToggleButtonClick;wait 2;press accel;wait 2.8;OnFlyToggleButtonClick;wait 1.5;release accel;wait 3");
+		Assert.Contains("Sound: lost", missed);
+		Assert.Equal("Level failed, you missed a checkpoint!", gui.missionResult.GetComponent<UnityEngine.UI.Text>().text);
 	}
 }
