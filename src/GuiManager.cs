@@ -126,7 +126,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 			}
 			buttonSound.loop = false;
 			buttonSound.playOnAwake = false;
-			buttonSound.volume = SingletonBehaviour<GameManager>.Instance.sfxVolume;
+			buttonSound.volume = GameManager.Instance.sfxVolume;
 			buttonSound.clip = buttonClip;
 
 			if (starSound == null) {
@@ -134,15 +134,15 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 			}
 			starSound.loop = false;
 			starSound.playOnAwake = false;
-			starSound.volume = SingletonBehaviour<GameManager>.Instance.sfxVolume;
+			starSound.volume = GameManager.Instance.sfxVolume;
 
-			if (SingletonBehaviour<GameManager>.Instance.NumberOfCars == 1) {
+			if (GameManager.Instance.NumberOfCars == 1) {
 				nextCarButton.SetActive(false);
 				prevCarButton.SetActive(false);
 				unlockAllCarsButton.SetActive(false);
 			}
 
-			if (SingletonBehaviour<GameManager>.Instance.NumberOfLocations == 1) {
+			if (GameManager.Instance.NumberOfLocations == 1) {
 				nextLocationButton.SetActive(false);
 				prevLocationButton.SetActive(false);
 			}
@@ -185,8 +185,8 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 				}
 			}
 
-			carLock.SetActive(!SingletonBehaviour<GameManager>.Instance.IsCarUnlock(currentCar));
-			chooseCarButtonText.text = SingletonBehaviour<GameManager>.Instance.IsCarUnlock(currentCar) ? 
+			carLock.SetActive(!GameManager.Instance.IsCarUnlock(currentCar));
+			chooseCarButtonText.text = GameManager.Instance.IsCarUnlock(currentCar) ? 
 																		 "Next" : "Unlock";
 
 			// auto change credit text
@@ -245,7 +245,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 			Debug.Log("----- Menu -----");
 
 			// Load cars
-			currentCar = SingletonBehaviour<GameManager>.Instance.SelectedCar;
+			currentCar = GameManager.Instance.SelectedCar;
 			foreach (GameObject obj in cars) {
 				if (obj != null) {
 					// The old menu cars belong to the previous menu scene. They may already be
@@ -254,8 +254,8 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 				}
 			}
 			cars.Clear();
-			for (int i = 0; i < SingletonBehaviour<GameManager>.Instance.NumberOfCars; i++) {
-				GameObject obj = Instantiate(SingletonBehaviour<GameManager>.Instance.carDatas[i].menuPrefab,
+			for (int i = 0; i < GameManager.Instance.NumberOfCars; i++) {
+				GameObject obj = Instantiate(GameManager.Instance.carDatas[i].menuPrefab,
 													   stopPosition,
 													   Quaternion.identity) as GameObject;
 				cars.Add(obj);
@@ -264,7 +264,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 
 			EnterMenu();
 
-			currentLocation = SingletonBehaviour<GameManager>.instance.SelectedLocation;
+			currentLocation = GameManager.instance.SelectedLocation;
 		}
 		else if (level == SceneManager.sceneCountInBuildSettings - 1) {
 			Debug.Log("----- Loading -----");
@@ -278,11 +278,11 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 
 			// Game scene N holds level index N-1, so a scene opened directly still gets the
 			// matching selectedLevel.
-			if (SingletonBehaviour<GameManager>.Instance.selectedLevel + 1 != level) {
-				SingletonBehaviour<GameManager>.Instance.selectedLevel = level - 1;
+			if (GameManager.Instance.selectedLevel + 1 != level) {
+				GameManager.Instance.selectedLevel = level - 1;
 			}
-			int selectedLevel = SingletonBehaviour<GameManager>.Instance.selectedLevel + 1;
-			SingletonBehaviour<Timer>.Instance.Reset();
+			int selectedLevel = GameManager.Instance.selectedLevel + 1;
+			Timer.Instance.Reset();
 
 			HideProgressBar();
 			missionText.text = "MISSION " + selectedLevel;
@@ -302,17 +302,17 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	void CloseContinue()
 	{
 		missionResult.GetComponent<Text>().text = "Level failed!";
-		SingletonBehaviour<GameManager>.Instance.GameOver(false);
+		GameManager.Instance.GameOver(false);
 	}
 
 	public void UseContinue()
 	{
 		// A value of -1 stands for unlimited protections, as shown in EnterUseCrashProtection, so
 		// it is never decremented. A value of 0 is also left as it is.
-		if (SingletonBehaviour<GameManager>.Instance.CrashProtectionFromMode > 0) {
-			SingletonBehaviour<GameManager>.Instance.CrashProtectionFromMode--;
+		if (GameManager.Instance.CrashProtectionFromMode > 0) {
+			GameManager.Instance.CrashProtectionFromMode--;
 		}
-		SingletonBehaviour<GameManager>.Instance.GameResume();
+		GameManager.Instance.GameResume();
 	}
 
 	/// <summary>
@@ -429,14 +429,14 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	{
 		GameObject toggleBGM = panel.transform.Find("Image - Window/Image - Sounds/Toggle - BGM").gameObject;
 		GameObject toggleSFX = panel.transform.Find("Image - Window/Image - Sounds/Toggle - SFX").gameObject;
-		toggleBGM.GetComponent<Toggle>().isOn = SingletonBehaviour<GameManager>.Instance.BgmOn;
-		toggleSFX.GetComponent<Toggle>().isOn = SingletonBehaviour<GameManager>.Instance.SfxOn;
+		toggleBGM.GetComponent<Toggle>().isOn = GameManager.Instance.BgmOn;
+		toggleSFX.GetComponent<Toggle>().isOn = GameManager.Instance.SfxOn;
 
 		GameObject toggleButton = panel.transform.Find("Image - Window/Image - Controls/Toggle - Button").gameObject;
 		GameObject toggleWheel  = panel.transform.Find("Image - Window/Image - Controls/Toggle - Wheel").gameObject;
 		GameObject toggleTilt   = panel.transform.Find("Image - Window/Image - Controls/Toggle - Tilt").gameObject;
 
-		switch (SingletonBehaviour<GameManager>.Instance.SelectedControlType) {
+		switch (GameManager.Instance.SelectedControlType) {
 			case GameManager.ControlType.Button :
 				toggleButton.GetComponent<Toggle>().isOn = true;
 				break;
@@ -461,18 +461,18 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 
 		toggleBGM.GetComponent<Toggle>().onValueChanged.AddListener((val) =>
 		{
-			if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+			if (GameManager.Instance.SfxOn) {
 				buttonSound.Play();
 			}
-			SingletonBehaviour<GameManager>.Instance.BgmOn = val;
+			GameManager.Instance.BgmOn = val;
 		});
 
 		toggleSFX.GetComponent<Toggle>().onValueChanged.AddListener((val) =>
 		{
-			if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+			if (GameManager.Instance.SfxOn) {
 				buttonSound.Play();
 			}
-			SingletonBehaviour<GameManager>.Instance.SfxOn = val;
+			GameManager.Instance.SfxOn = val;
 		});
 
 		GameObject toggleButton = panel.transform.Find("Image - Window/Image - Controls/Toggle - Button").gameObject;
@@ -482,28 +482,28 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 		toggleButton.GetComponent<Toggle>().onValueChanged.AddListener((val) =>
 		{
 			if (val) {
-				if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+				if (GameManager.Instance.SfxOn) {
 					buttonSound.Play();
 				}
-				SingletonBehaviour<GameManager>.Instance.SelectedControlType = GameManager.ControlType.Button;
+				GameManager.Instance.SelectedControlType = GameManager.ControlType.Button;
 			}
 		});
 		toggleWheel.GetComponent<Toggle>().onValueChanged.AddListener((val) =>
 		{
 			if (val) {
-				if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+				if (GameManager.Instance.SfxOn) {
 					buttonSound.Play();
 				}
-				SingletonBehaviour<GameManager>.Instance.SelectedControlType = GameManager.ControlType.SteeringWheel;
+				GameManager.Instance.SelectedControlType = GameManager.ControlType.SteeringWheel;
 			}
 		});
 		toggleTilt.GetComponent<Toggle>().onValueChanged.AddListener((val) =>
 		{
 			if (val) {
-				if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+				if (GameManager.Instance.SfxOn) {
 					buttonSound.Play();
 				}
-				SingletonBehaviour<GameManager>.Instance.SelectedControlType = GameManager.ControlType.Tilt;
+				GameManager.Instance.SelectedControlType = GameManager.ControlType.Tilt;
 			}
 		});
 	}
@@ -534,7 +534,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 		rtBrakeButton.pivot = new Vector2(0.5f, 0.5f);
 
 		// turn on control type that has been selected
-		switch (SingletonBehaviour<GameManager>.Instance.SelectedControlType) {
+		switch (GameManager.Instance.SelectedControlType) {
 			case GameManager.ControlType.Button :
 				gLeftButton.SetActive(true);
 				gRightButton.SetActive(true);
@@ -580,12 +580,12 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void EnterChooseCar()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();	
 		}
 
-		if (SingletonBehaviour<AdsManager>.Instance) {
-			SingletonBehaviour<AdsManager>.Instance.ShowAd(AdsManager.AdPlacement.MainMenu);
+		if (AdsManager.Instance) {
+			AdsManager.Instance.ShowAd(AdsManager.AdPlacement.MainMenu);
 		}
 
 		// Deactive current panel
@@ -601,11 +601,11 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 		cars[index].transform.LookAt(stopPosition);
 		// The car number is shown counting from 1. A level can earn at most 3 stars, so the star
 		// total is out of NumberOfLevels * 3.
-		carNumberText.text = "No." + (index + 1) + "/" + (SingletonBehaviour<GameManager>.Instance.NumberOfCars);
-		carStarText.text = SingletonBehaviour<GameManager>.Instance.GetTotalStarForCar(index) + "/" + 
-						   (SingletonBehaviour<GameManager>.Instance.NumberOfLevels * 3);
+		carNumberText.text = "No." + (index + 1) + "/" + (GameManager.Instance.NumberOfCars);
+		carStarText.text = GameManager.Instance.GetTotalStarForCar(index) + "/" + 
+						   (GameManager.Instance.NumberOfLevels * 3);
 
-		CarData info = SingletonBehaviour<GameManager>.Instance.carDatas[index];
+		CarData info = GameManager.Instance.carDatas[index];
 		carNameText.text = info.name;
 		carSpeedImage.localScale = new Vector3(info.speed, 1, 1);
 		carTurningImage.localScale = new Vector3(info.turning, 1, 1);
@@ -630,7 +630,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 		}
 		lastClickTime = Time.time;
 
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		cars[currentCar].GetComponent<Animator>().SetBool("Fly", false);
@@ -638,7 +638,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 		currentCar++;
 		// The car index wraps around in both directions. For example, with 4 cars, Next from car 3
 		// goes to car 0, and Previous from car 0 goes to car 3.
-		if (currentCar >= SingletonBehaviour<GameManager>.Instance.NumberOfCars) {
+		if (currentCar >= GameManager.Instance.NumberOfCars) {
 			currentCar = 0;
 		}
 
@@ -655,14 +655,14 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 		}
 		lastClickTime = Time.time;
 
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		cars[currentCar].GetComponent<Animator>().SetBool("Fly", false);
 
 		currentCar--;
 		if (currentCar < 0) {
-			currentCar = SingletonBehaviour<GameManager>.Instance.NumberOfCars - 1;
+			currentCar = GameManager.Instance.NumberOfCars - 1;
 		}
 
 		ShowCar(currentCar);
@@ -673,12 +673,12 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnChooseCarButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 
-		if (SingletonBehaviour<GameManager>.Instance.IsCarUnlock(currentCar)) {
-			SingletonBehaviour<GameManager>.Instance.SelectedCar = currentCar;
+		if (GameManager.Instance.IsCarUnlock(currentCar)) {
+			GameManager.Instance.SelectedCar = currentCar;
 			EnterChooseMode();
 		}
 		else {
@@ -721,15 +721,15 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnModeButtonClick(int mode)
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 
 		// A mode the game does not have, or one that is still locked, leads to a purchase. Button
 		// 4 buys all the modes.
-		if (mode < SingletonBehaviour<GameManager>.Instance.NumberOfModes && 
-			SingletonBehaviour<GameManager>.Instance.IsModeUnlock(mode)) {
-			SingletonBehaviour<GameManager>.Instance.selectedMode = (GameManager.GameMode)mode;
+		if (mode < GameManager.Instance.NumberOfModes && 
+			GameManager.Instance.IsModeUnlock(mode)) {
+			GameManager.Instance.selectedMode = (GameManager.GameMode)mode;
 			EnterChooseLevel();
 		}
 		else {
@@ -776,13 +776,13 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 
 		// Levels are numbered across locations. For example, with 10 levels per location, the
 		// first level of location 2 has index 20.
-		int indexLevelOffset = location * SingletonBehaviour<GameManager>.Instance.NumberOfLevelsPerLocation;
+		int indexLevelOffset = location * GameManager.Instance.NumberOfLevelsPerLocation;
 		for (int i = 0; i < mapLevel.childCount; i++) {
 			mapLevel.GetChild(i).FindChild("Image - Lock").gameObject.SetActive(
-				!SingletonBehaviour<GameManager>.Instance.IsLevelUnlock(i + indexLevelOffset));
+				!GameManager.Instance.IsLevelUnlock(i + indexLevelOffset));
 			
 			Transform stars = mapLevel.GetChild(i).FindChild("Stars");
-			int starValue = SingletonBehaviour<GameManager>.Instance.GetLevelStar(i + indexLevelOffset);
+			int starValue = GameManager.Instance.GetLevelStar(i + indexLevelOffset);
 
 			for (int j = 0; j < stars.childCount; j++) {
 				// Star j is lit only when j is less than the stars earned for that level.
@@ -790,7 +790,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 			}
 		}
 
-		unlockAllLevelButton.interactable = !SingletonBehaviour<GameManager>.Instance.IsAllLevelsUnlock(location);
+		unlockAllLevelButton.interactable = !GameManager.Instance.IsAllLevelsUnlock(location);
 	}
 
 	/// <summary>
@@ -798,15 +798,15 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnLevelButtonClick(int level)
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 
 		// Level buttons count from 1, and level n loads scene n. This matches how game scenes are
 		// numbered.
-		if (SingletonBehaviour<GameManager>.Instance.IsLevelUnlock(level - 1)) {
-			SingletonBehaviour<GameManager>.Instance.SelectedLocation = currentLocation;
-			SingletonBehaviour<GameManager>.Instance.selectedLevel = level - 1;
+		if (GameManager.Instance.IsLevelUnlock(level - 1)) {
+			GameManager.Instance.SelectedLocation = currentLocation;
+			GameManager.Instance.selectedLevel = level - 1;
 			Loader.levelToLoad = level;
 			// Every scene change goes through the last scene, the loader, which then opens
 			// Loader.levelToLoad.
@@ -822,7 +822,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnUnlockAllLevelsButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		BuyUnlockLocation(currentLocation);
@@ -845,12 +845,12 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnNextLocationButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 
 		currentLocation++;
-		if (currentLocation >= SingletonBehaviour<GameManager>.Instance.NumberOfLocations) {
+		if (currentLocation >= GameManager.Instance.NumberOfLocations) {
 			currentLocation = 0;
 		}
 
@@ -862,13 +862,13 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnPreviousLocationButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 
 		currentLocation--;
 		if (currentLocation < 0) {
-			currentLocation = SingletonBehaviour<GameManager>.Instance.NumberOfLocations - 1;
+			currentLocation = GameManager.Instance.NumberOfLocations - 1;
 		}
 
 		PrepareLevelSelection(currentLocation);
@@ -879,7 +879,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void EnterOptions()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 
@@ -896,7 +896,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void EnterShop()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 
@@ -939,7 +939,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 
 	public void OnRestorePurchasesButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 	}
@@ -965,12 +965,12 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnPauseButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 
 		// Game will change to pause state and move to "Pause" panel
-		SingletonBehaviour<GameManager>.Instance.GamePause();
+		GameManager.Instance.GamePause();
 	}
 
 	/// <summary>
@@ -978,7 +978,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnCameraRotationChange(float angle)
 	{
-		SingletonBehaviour<CameraController>.Instance.SetCamRotation(angle);
+		CameraController.Instance.SetCamRotation(angle);
 	}
 
 	/// <summary>
@@ -986,7 +986,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnCameraTypeChange(int type)
 	{
-		SingletonBehaviour<CameraController>.Instance.SetCamType((CameraController.CameraType)type);
+		CameraController.Instance.SetCamType((CameraController.CameraType)type);
 	}
 
 	/// <summary>
@@ -1033,7 +1033,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 
 	public void OnFlyToggleButtonClick()
 	{
-		SingletonBehaviour<CarController>.Instance.ToggleFlyMode();
+		CarController.Instance.ToggleFlyMode();
 	}
 
 	/// <summary>
@@ -1055,33 +1055,33 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnResumeButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		// Game will change to join state and move to "Game" panel
-		SingletonBehaviour<GameManager>.Instance.GameResume();
+		GameManager.Instance.GameResume();
 	}
 
 	public void EnterSummary(bool win)
 	{
-		int selectedLevel = SingletonBehaviour<GameManager>.Instance.selectedLevel;
+		int selectedLevel = GameManager.Instance.selectedLevel;
 		missionNameText.text = "MISSION " + (selectedLevel + 1);
 
 		float targetTime;
 		// A level past the end of TargetTimes uses the last target time. This means TargetTimes
 		// must not be empty.
-		if (selectedLevel >= SingletonBehaviour<GameManager>.Instance.TargetTimes.Length) {
-			targetTime = SingletonBehaviour<GameManager>.Instance.TargetTimes[SingletonBehaviour<GameManager>.Instance.TargetTimes.Length - 1];
+		if (selectedLevel >= GameManager.Instance.TargetTimes.Length) {
+			targetTime = GameManager.Instance.TargetTimes[GameManager.Instance.TargetTimes.Length - 1];
 		}
 		else {
-			targetTime = SingletonBehaviour<GameManager>.Instance.TargetTimes[selectedLevel];
+			targetTime = GameManager.Instance.TargetTimes[selectedLevel];
 		}
 		// The time is shown as minutes and seconds only. For example, 75.4 seconds shows as 01:15,
 		// and anything over an hour loses the hours.
 		targetTimeText.text = TimeSpan.FromSeconds(targetTime).Minutes.ToString("00") + ":" +
 							   TimeSpan.FromSeconds(targetTime).Seconds.ToString("00");
 
-		float yourBestTime = SingletonBehaviour<GameManager>.Instance.GetLevelTime(selectedLevel);
+		float yourBestTime = GameManager.Instance.GetLevelTime(selectedLevel);
 		yourBestTimeText.text = TimeSpan.FromSeconds(yourBestTime).Minutes.ToString("00") + ":" +
 							   TimeSpan.FromSeconds(yourBestTime).Seconds.ToString("00");
 
@@ -1089,16 +1089,16 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 			starImages[i].SetActive(false);
 		}
 		if (win) {
-			int star = SingletonBehaviour<Timer>.Instance.currentStar;
+			int star = Timer.Instance.currentStar;
 			missionResultText.text = (star == 3) ? "Excellent job!" :
 									 (star == 2) ? "Good job!"      :
 									 (star == 1) ? "Well done!"		: "Not bad!";
 
-			float currentTime = SingletonBehaviour<Timer>.Instance.currentTime;
+			float currentTime = Timer.Instance.currentTime;
 			yourTimeText.text = TimeSpan.FromSeconds(currentTime).Minutes.ToString("00") + ":" +
 							   TimeSpan.FromSeconds(currentTime).Seconds.ToString("00");
 
-			scoreText.text = SingletonBehaviour<Timer>.Instance.CurrentScore + string.Empty;
+			scoreText.text = Timer.Instance.CurrentScore + string.Empty;
 
 			// start show up everything after panel opened
 			OnPanelOpened += StartShowStar;
@@ -1118,7 +1118,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 
 	void StartShowStar()
 	{
-		StartCoroutine(ShowStar(SingletonBehaviour<Timer>.Instance.currentStar, 1));
+		StartCoroutine(ShowStar(Timer.Instance.currentStar, 1));
 	}
 
 	IEnumerator ShowStar(int stars, float delay)
@@ -1130,7 +1130,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 		for (int i = 0; i < stars; i++) {
 			starImages[i].SetActive(true);
 
-			if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+			if (GameManager.Instance.SfxOn) {
 				starSound.clip = starClips[i];
 				starSound.Play();
 			}
@@ -1147,7 +1147,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnHomeButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		Loader.levelToLoad = 0;
@@ -1159,7 +1159,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnLevelButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		EnterChooseLevel();
@@ -1170,7 +1170,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnRestartButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		Loader.levelToLoad = SceneManager.GetActiveScene().buildIndex;
@@ -1182,21 +1182,21 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnContinueButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
-		int selectedLevel = SingletonBehaviour<GameManager>.instance.selectedLevel + 1;
+		int selectedLevel = GameManager.instance.selectedLevel + 1;
 
 		// The next level wraps back to the first one after the last level. Its location is found
 		// by integer division, so with 10 levels per location, level 23 is in location 2.
-		if (selectedLevel >= SingletonBehaviour<GameManager>.Instance.NumberOfLevels) {
+		if (selectedLevel >= GameManager.Instance.NumberOfLevels) {
 			selectedLevel = 0;
 		}
-		currentLocation = selectedLevel / SingletonBehaviour<GameManager>.Instance.NumberOfLevelsPerLocation;
+		currentLocation = selectedLevel / GameManager.Instance.NumberOfLevelsPerLocation;
 
-		if (SingletonBehaviour<GameManager>.Instance.IsLevelUnlock(selectedLevel)) {
-			SingletonBehaviour<GameManager>.Instance.SelectedLocation = currentLocation;
-			SingletonBehaviour<GameManager>.Instance.selectedLevel = selectedLevel;
+		if (GameManager.Instance.IsLevelUnlock(selectedLevel)) {
+			GameManager.Instance.SelectedLocation = currentLocation;
+			GameManager.Instance.selectedLevel = selectedLevel;
 
 			// Level index i is played in scene i+1.
 			Loader.levelToLoad = selectedLevel + 1;
@@ -1209,7 +1209,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 
 	public void EnterCredits()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		// Deactive current panel
@@ -1253,13 +1253,13 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 		}
 		ActivePanel(panelUseCrashProtection);
 		yourProtectionText.text = "Your Crash Protections: " +
-									(SingletonBehaviour<GameManager>.Instance.CrashProtectionFromMode == -1 ? "Unlimited" :
-										SingletonBehaviour<GameManager>.Instance.CrashProtectionFromMode + string.Empty);
+									(GameManager.Instance.CrashProtectionFromMode == -1 ? "Unlimited" :
+										GameManager.Instance.CrashProtectionFromMode + string.Empty);
 	}
 
 	public void OnNotNowButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		CloseContinue();
@@ -1267,7 +1267,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 
 	public void OnUseItButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		UseContinue();
@@ -1290,7 +1290,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 
 	public void OnBuyPackCrashProtectionsButtonClick(int id)
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		// Set, not added, so it runs once; PaymentManager drops it if the offer is declined or fails.
@@ -1314,7 +1314,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// </summary>
 	public void OnBackButtonClick()
 	{
-		if (SingletonBehaviour<GameManager>.Instance.SfxOn) {
+		if (GameManager.Instance.SfxOn) {
 			buttonSound.Play();
 		}
 		// Pop removes the current panel and Peek reads the one below it. Both need at least two

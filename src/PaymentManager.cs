@@ -45,8 +45,8 @@ public class PaymentManager
             { 
                 id = IAP_PREFIX + "unlock_fun_mode",
                 title = "Do you want to Unlock Fun Mode?",
-                message = "Get " + SingletonBehaviour<GameManager>.Instance.freeProtectionForFun + " crash protections and more time!",
-                OnPurchased = () => { SingletonBehaviour<GameManager>.Instance.UnlockMode(1); }
+                message = "Get " + GameManager.Instance.freeProtectionForFun + " crash protections and more time!",
+                OnPurchased = () => { GameManager.Instance.UnlockMode(1); }
             }
         },
         {
@@ -55,8 +55,8 @@ public class PaymentManager
             {
                 id = IAP_PREFIX + "unlock_kids_mode",
                 title = "Do you want to Unlock Kids Mode?",
-                message = "Get " + SingletonBehaviour<GameManager>.Instance.freeProtectionForKids + " crash protections and more time!",
-                OnPurchased = () => { SingletonBehaviour<GameManager>.Instance.UnlockMode(2); }
+                message = "Get " + GameManager.Instance.freeProtectionForKids + " crash protections and more time!",
+                OnPurchased = () => { GameManager.Instance.UnlockMode(2); }
             }
         },
         {
@@ -66,7 +66,7 @@ public class PaymentManager
                 id = IAP_PREFIX + "unlock_invincible_mode",
                 title = "Do you want to Unlock Invincible Mode?",
                 message = "Crash all you want! In this game mode, you are invincible and get more time!",
-                OnPurchased = () => { SingletonBehaviour<GameManager>.Instance.UnlockMode(3); }
+                OnPurchased = () => { GameManager.Instance.UnlockMode(3); }
             }
         },
         {
@@ -78,8 +78,8 @@ public class PaymentManager
                 message = "Unlock all Fun, Kids, and Invincible game modes! Plus, you get all ads removed.",
                 OnPurchased = () =>
                 {
-                    SingletonBehaviour<GameManager>.Instance.UnlockAllModes();
-                    SingletonBehaviour<GameManager>.Instance.AdsRemover = true;
+                    GameManager.Instance.UnlockAllModes();
+                    GameManager.Instance.AdsRemover = true;
                 }
             }
         },
@@ -92,8 +92,8 @@ public class PaymentManager
                 message = "This will immediately unlock all levels on this location for you!",
                 OnPurchased = () =>
                 {
-                    SingletonBehaviour<GameManager>.Instance.UnlockAllLevels(0);
-                    SingletonBehaviour<GuiManager>.Instance.PrepareLevelSelection(0);
+                    GameManager.Instance.UnlockAllLevels(0);
+                    GuiManager.Instance.PrepareLevelSelection(0);
                 }
             }
         },
@@ -104,7 +104,7 @@ public class PaymentManager
                 id = IAP_PREFIX + "pack_crash_protections_1",
                 title = "Do you want to buy Crash Protections?",
                 message = "Get crash protections for current game mode, so you can crash up to " + PACK_CRASH_PROTECTIONS_1 + " times and not have to worry about anything! Have fun!",
-                OnPurchased = () => { SingletonBehaviour<GameManager>.Instance.CrashProtectionFromMode += PACK_CRASH_PROTECTIONS_1; }
+                OnPurchased = () => { GameManager.Instance.CrashProtectionFromMode += PACK_CRASH_PROTECTIONS_1; }
             }
         },
         {
@@ -114,7 +114,7 @@ public class PaymentManager
                 id = IAP_PREFIX + "pack_crash_protections_2",
                 title = "Do you want to buy Crash Protections?",
                 message = "Get crash protections for current game mode, so you can crash up to " + PACK_CRASH_PROTECTIONS_2 + " times and not have to worry about anything! Have fun!",
-                OnPurchased = () => { SingletonBehaviour<GameManager>.Instance.CrashProtectionFromMode += PACK_CRASH_PROTECTIONS_2; }
+                OnPurchased = () => { GameManager.Instance.CrashProtectionFromMode += PACK_CRASH_PROTECTIONS_2; }
             }
         },
         {
@@ -124,7 +124,7 @@ public class PaymentManager
                 id = IAP_PREFIX + "unlimited_crash_protections",
                 title = "Do you want to buy Unlimited Crash Protections?",
                 message = "Drive as crazy as you want! Now you NEVER have to worry about crashing ever again! You get UNLIMITED crash protections!",
-                OnPurchased = () => { SingletonBehaviour<GameManager>.Instance.UnlimitedCrashProtectionPurchased = true; }
+                OnPurchased = () => { GameManager.Instance.UnlimitedCrashProtectionPurchased = true; }
             }
         },
         {
@@ -134,7 +134,7 @@ public class PaymentManager
                 id = IAP_PREFIX + "ads_remover",
                 title = "Do you want to buy Ads Remover?",
                 message = "You get all ads removed!",
-                OnPurchased = () => { SingletonBehaviour<GameManager>.Instance.AdsRemover = true; }
+                OnPurchased = () => { GameManager.Instance.AdsRemover = true; }
             }
         },
         {
@@ -144,7 +144,7 @@ public class PaymentManager
                 id = IAP_PREFIX + "unlock_all_cars",
                 title = "Do you want to unlock All Cars?",
                 message = "Unlock all cars and choose the ride you like!",
-                OnPurchased = () => { SingletonBehaviour<GameManager>.Instance.UnlockAllCars(); }
+                OnPurchased = () => { GameManager.Instance.UnlockAllCars(); }
             }
         },
         {
@@ -154,7 +154,7 @@ public class PaymentManager
                 id = IAP_PREFIX + "unlock_car_1",
                 title = "Do you want to unlock " + GetCarName(1) + "?",
                 message = "Unlock this car and ride it now!",
-                OnPurchased = () => { SingletonBehaviour<GameManager>.Instance.UnlockCar(1); }
+                OnPurchased = () => { GameManager.Instance.UnlockCar(1); }
             }
         },
         {
@@ -164,7 +164,7 @@ public class PaymentManager
                 id = IAP_PREFIX + "unlock_car_2",
                 title = "Do you want to unlock " + GetCarName(2) + "?",
                 message = "Unlock this car and ride it now!",
-                OnPurchased = () => { SingletonBehaviour<GameManager>.Instance.UnlockCar(2); }
+                OnPurchased = () => { GameManager.Instance.UnlockCar(2); }
             }
         },
         {
@@ -174,7 +174,7 @@ public class PaymentManager
                 id = IAP_PREFIX + "unlock_car_3",
                 title = "Do you want to unlock " + GetCarName(3) + "?",
                 message = "Unlock this car and ride it now!",
-                OnPurchased = () => { SingletonBehaviour<GameManager>.Instance.UnlockCar(3); }
+                OnPurchased = () => { GameManager.Instance.UnlockCar(3); }
             }
         },
     };
@@ -183,12 +183,12 @@ public class PaymentManager
 
     static string GetCarName(int index)
     {
-        if (index >= SingletonBehaviour<GameManager>.Instance.carDatas.Length)
+        if (index >= GameManager.Instance.carDatas.Length)
         {
             return "Unknown Car";
         }
 
-        return SingletonBehaviour<GameManager>.Instance.carDatas[index].name;
+        return GameManager.Instance.carDatas[index].name;
     }
 
     #region GooglePlayIAP
@@ -279,7 +279,7 @@ public class PaymentManager
     private static void EndOffer()
     {
         OnAfterPurchased = null;
-        if (!SingletonBehaviour<GameManager>.Instance.gamePause && !SingletonBehaviour<GameManager>.Instance.gameEnd)
+        if (!GameManager.Instance.gamePause && !GameManager.Instance.gameEnd)
         {
             UnityEngine.Time.timeScale = 1;
         }
