@@ -383,9 +383,9 @@ public class GameManager : SingletonBehaviour<GameManager>
 
 	public bool IsAllLevelsUnlock(int map)
 	{
-		int startIndex = (map + 1) * NumberOfLevelsPerLocation;
-		int endIndex = startIndex - NumberOfLevelsPerLocation;
-		for (int i = endIndex; i < startIndex; i++)
+		int endIndex = (map + 1) * NumberOfLevelsPerLocation;
+		int startIndex = endIndex - NumberOfLevelsPerLocation;
+		for (int i = startIndex; i < endIndex; i++)
 		{
 			if (!IsLevelUnlock(i))
 			{
@@ -402,9 +402,9 @@ public class GameManager : SingletonBehaviour<GameManager>
 
 	public void UnlockAllLevels(int map)
 	{
-		int startIndex = (map + 1) * NumberOfLevelsPerLocation;
-		int endIndex = startIndex - NumberOfLevelsPerLocation;
-		for (int i = endIndex; i < startIndex; i++)
+		int endIndex = (map + 1) * NumberOfLevelsPerLocation;
+		int startIndex = endIndex - NumberOfLevelsPerLocation;
+		for (int i = startIndex; i < endIndex; i++)
 		{
 			UnlockLevel(i);
 		}

@@ -118,8 +118,8 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 
 			// The toggle listeners are added once, here. UpdateAllToggles later only sets isOn
 			// values, and those changes fire these same listeners.
-			RegisAllToggles(panelOptions);
-			RegisAllToggles(panelPause);
+			RegisterAllToggles(panelOptions);
+			RegisterAllToggles(panelPause);
 
 			if (buttonSound == null) {
 				buttonSound = gameObject.AddComponent<AudioSource>();
@@ -454,7 +454,7 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 	/// <summary>
 	/// Register all event in different toggles
 	/// </summary>
-	void RegisAllToggles(GameObject panel)
+	void RegisterAllToggles(GameObject panel)
 	{
 		GameObject toggleBGM = panel.transform.Find("Image - Window/Image - Sounds/Toggle - BGM").gameObject;
 		GameObject toggleSFX = panel.transform.Find("Image - Window/Image - Sounds/Toggle - SFX").gameObject;
@@ -1284,8 +1284,8 @@ public class GuiManager : SingletonBehaviour<GuiManager>
 		}
 		ActivePanel(panelBuyCrashProtection);
 
-		packCrashProtections1Text.text = 5 + "\nCrash\nProtections\n\n";
-		packCrashProtections2Text.text = 50 + "\nCrash\nProtections\n\n";
+		packCrashProtections1Text.text = PaymentManager.PACK_CRASH_PROTECTIONS_1 + "\nCrash\nProtections\n\n";
+		packCrashProtections2Text.text = PaymentManager.PACK_CRASH_PROTECTIONS_2 + "\nCrash\nProtections\n\n";
 	}
 
 	public void OnBuyPackCrashProtectionsButtonClick(int id)

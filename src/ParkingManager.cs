@@ -33,7 +33,7 @@ public class ParkingManager : SingletonBehaviour<ParkingManager> {
 
     public int checkpointIdx;
 
-    float a, b, aa, bb;
+    float distanceSlope, distanceOffset, angleSlope, angleOffset;
     Vector3 carPosition;
     float distance, angle;
     bool gameEnd;
@@ -43,14 +43,14 @@ public class ParkingManager : SingletonBehaviour<ParkingManager> {
         playerInParkingArea = false;
         // Win threshold scales with car difficulty, e.g. difficulty 0.8 needs 80 accuracy.
         winAcc = carData.difficulty * 100;
-        // Linear distance score: 100 at minPosition, 0 at maxPosition; with defaults a is about
-        // -18.2, b is about 109.
-        a = 100 / (minPosition - maxPosition);
-        b = -a * maxPosition;
-        // Angle penalty: 0 at minAngle, 100 at maxAngle; with defaults aa is about 9.1, bb is
-        // about -27.3.
-        aa = 100 / (maxAngle - minAngle);
-        bb = -aa * minAngle;
+        // Linear distance score: 100 at minPosition, 0 at maxPosition; with defaults the slope is
+        // about -18.2, the offset about 109.
+        distanceSlope = 100 / (minPosition - maxPosition);
+        distanceOffset = -distanceSlope * maxPosition;
+        // Angle penalty: 0 at minAngle, 100 at maxAngle; with defaults the slope is about 9.1,
+        // the offset about -27.3.
+        angleSlope = 100 / (maxAngle - minAngle);
+        angleOffset = -angleSlope * minAngle;
         // Finish-line levels may end at once; parking levels wait for all checkpoints.
         if(parkingType == ParkingType.FinishLine){
             canPark = true;
@@ -93,10 +93,10 @@ public class ParkingManager : SingletonBehaviour<ParkingManager> {
         distance = Vector3.Distance(carPosition, areaPosition);
         angle = Vector3.Angle(vp.transform.forward, parkingAreaCenter.forward);
 
-        distanceAcc = Mathf.Clamp((int)(a * distance + b), 0, 100);
-        angleAcc = Mathf.Clamp((int)(aa * angle + bb), 0, 100);
+        distanceAcc = Mathf.Clamp((int)(distanceSlope * distance + distanceOffset), 0, 100);
+        angleAcc = Mathf.Clamp((int)(angleSlope * angle + angleOffset), 0, 100);
         // Angle penalty is subtracted from distance score; e.g. 80 distance and 20 angle gives 60.
-        totalAcc = (int)Mathf.Clamp(distanceAcc - angleAcc, 0, 100);
+        totalAcc = Mathf.Clamp(distanceAcc - angleAcc, 0, 100);
 	}
 	void LateUpdate () {
 
@@ -133,7 +133,7 @@ public class ParkingManager : SingletonBehaviour<ParkingManager> {
                 // stopped.
                 if (!gameEnd && totalAcc > 25)
                 {
-                    GuiManager.Instance.ShowProgressBar(CarController.Instance.GetCurrentSpeed(true), totalAcc, CarController.Instance.accelValue == 0 ? false : true);
+                    GuiManager.Instance.ShowProgressBar(CarController.Instance.GetCurrentSpeed(true), totalAcc, CarController.Instance.accelValue != 0);
                     if (totalAcc >= winAcc && CarController.Instance.MostlyStopped()){
                         gameEnd = true;
                         missionResult.text = "Level completed!";

@@ -345,11 +345,11 @@ public class PaymentManager
 
     private static void UpdateStoreData()
     {
-        foreach (var pcs in AndroidInAppPurchaseManager.instance.Inventory.Products)
+        foreach (var product in AndroidInAppPurchaseManager.instance.Inventory.Products)
         {
-            if (AndroidInAppPurchaseManager.instance.Inventory.IsProductPurchased(pcs.SKU))
+            if (AndroidInAppPurchaseManager.instance.Inventory.IsProductPurchased(product.SKU))
             {
-                UnlockProducts(pcs.SKU);
+                UnlockProducts(product.SKU);
             }
         }
     }

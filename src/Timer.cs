@@ -42,9 +42,9 @@ public class Timer : SingletonBehaviour<Timer> {
     currentTime += Time.deltaTime;
 
     // Whole seconds, rounded up. Example: 61.2 becomes 62 and shows "01:02 SEC".
-    int min = Mathf.CeilToInt( currentTime );
-    int sec = min % 60;
-    int hour = min / 60;
+    int seconds = Mathf.CeilToInt( currentTime );
+    int sec = seconds % 60;
+    int min = seconds / 60;
 
     // The checks run in order and later ones win, so stars only drop during a run until Reset.
     // Example: target 60 with offsets 45/90 gives 3 stars before 60 s, 2 until 105, 1 until 150,
@@ -59,7 +59,7 @@ public class Timer : SingletonBehaviour<Timer> {
       star1.SetActive( false ); currentStar = 0;
     }
 
-    timeText.text = string.Format( "{0:00}:{1:00}", hour, sec ) + " SEC";
+    timeText.text = string.Format( "{0:00}:{1:00}", min, sec ) + " SEC";
   }
 
   public void Reset() {
